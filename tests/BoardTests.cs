@@ -17,16 +17,14 @@ using Xunit;
 public class BoardTests
 {
 	static readonly int[] BaseX = { 39, 96, 153, 211, 268, 325, 382, 440, 497 };
-	static List<string> Requests;
+	static readonly List<string> Requests = new List<string>();
 	static readonly Point[] Started = new Point[81];
+	static readonly Lazy<Form> Running = new Lazy<Form>(Start);
 	static Form Window;
 
 	public BoardTests()
 	{
-		if (Window == null)
-		{
-			Window = Start();
-		}
+		Window = Running.Value;
 		_SmallBasicProgram.init();
 	}
 
@@ -39,8 +37,6 @@ public class BoardTests
 		var listener = new HttpListener();
 		listener.Prefixes.Add(origin + "/");
 		listener.Start();
-		var requests = new List<string>();
-		Requests = requests;
 		string site = Path.Combine(Path.GetDirectoryName(typeof(BoardTests).Assembly.Location), "../../../../stubs/learning-site.example");
 		new Thread(() =>
 		{
@@ -48,28 +44,18 @@ public class BoardTests
 			{
 				var context = listener.GetContext();
 				string path = context.Request.Url.AbsolutePath;
-				lock (requests)
+				lock (Requests)
 				{
-					requests.Add(path);
+					Requests.Add(path);
 				}
-				if (File.Exists(site + path))
-				{
-					byte[] body = File.ReadAllBytes(site + path);
-					context.Response.OutputStream.Write(body, 0, body.Length);
-				}
-				else
-				{
-					context.Response.StatusCode = 404;
-				}
+				byte[] body = File.ReadAllBytes(site + path);
+				context.Response.OutputStream.Write(body, 0, body.Length);
 				context.Response.Close();
 			}
 		}) { IsBackground = true }.Start();
 		Environment.SetEnvironmentVariable("SMALLBASIC_WEB_ORIGIN", origin);
 		new Thread(_SmallBasicProgram.Main) { IsBackground = true }.Start();
-		while (Field("mouse_up").ToString() != "False")
-		{
-			Thread.Sleep(50);
-		}
+		Assert.True(SpinWait.SpinUntil(() => Field("mouse_up").ToString() == "False", 60000), "The program did not start.");
 		var window = Application.OpenForms[0];
 		for (int n = 0; n < 81; n++)
 		{
@@ -101,10 +87,7 @@ public class BoardTests
 		Info("mx").SetValue(null, (Primitive)x);
 		Info("my").SetValue(null, (Primitive)y);
 		_SmallBasicProgram.onmouseup();
-		while (Primitive.ConvertToBoolean(Field("mouse_up")))
-		{
-			Thread.Sleep(20);
-		}
+		Assert.True(SpinWait.SpinUntil(() => !Primitive.ConvertToBoolean(Field("mouse_up")), 10000), "The click was not handled.");
 	}
 
 	/// <summary>
