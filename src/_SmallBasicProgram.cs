@@ -52,10 +52,10 @@ internal sealed class _SmallBasicProgram
 	internal static void Main()
 	{
 		Microsoft.SmallBasic.Library.Internal.SmallBasicApplication.BeginProgram();
-		title = ((Microsoft.SmallBasic.Library.Primitive)"マイかけ算99表 online");
+		title = "マイかけ算99表 online";
 		Microsoft.SmallBasic.Library.GraphicsWindow.Title = title;
-		Microsoft.SmallBasic.Library.GraphicsWindow.Height = ((Microsoft.SmallBasic.Library.Primitive)650);
-		Microsoft.SmallBasic.Library.GraphicsWindow.Width = ((Microsoft.SmallBasic.Library.Primitive)600);
+		Microsoft.SmallBasic.Library.GraphicsWindow.Height = 650;
+		Microsoft.SmallBasic.Library.GraphicsWindow.Width = 600;
 		x0 = 0;
 		y0 = 0;
 		dx = 15;
@@ -77,41 +77,41 @@ internal sealed class _SmallBasicProgram
 		body_bottom = ((y0 + board_height) - frame_bottom);
 		body_left = (x0 + frame_left);
 		body_right = ((x0 + board_width) - frame_right);
-		button_init_caption = ((Microsoft.SmallBasic.Library.Primitive)"やりなおす");
+		button_init_caption = "やりなおす";
 		button_init_top = 10;
 		button_init_left = 500;
 		banner_top = 600;
 		banner_bottom = (banner_top + 50);
 		banner_left = 0;
-		Microsoft.SmallBasic.Library.GraphicsWindow.BackgroundColor = ((Microsoft.SmallBasic.Library.Primitive)"Brown");
-		img_board = ((Microsoft.SmallBasic.Library.Primitive)"https://learning-site.example/images/99online.jpg");
-		img_white = ((Microsoft.SmallBasic.Library.Primitive)"https://learning-site.example/images/0.jpg");
-		img_brown = ((Microsoft.SmallBasic.Library.Primitive)"https://learning-site.example/images/1.jpg");
-		img_banner = ((Microsoft.SmallBasic.Library.Primitive)"https://learning-site.example/images/online_banner.jpg");
+		Microsoft.SmallBasic.Library.GraphicsWindow.BackgroundColor = "Brown";
+		img_board = "https://learning-site.example/images/99online.jpg";
+		img_white = "https://learning-site.example/images/0.jpg";
+		img_brown = "https://learning-site.example/images/1.jpg";
+		img_banner = "https://learning-site.example/images/online_banner.jpg";
 		createboard();
 		createinitbutton();
 		createbanner();
 		Microsoft.SmallBasic.Library.Controls.ButtonClicked += new Microsoft.SmallBasic.Library.SmallBasicCallback(onbuttonclicked);
 		init();
-		mouse_up = ((Microsoft.SmallBasic.Library.Primitive)"False");
+		mouse_up = "False";
 		Microsoft.SmallBasic.Library.GraphicsWindow.MouseUp += new Microsoft.SmallBasic.Library.SmallBasicCallback(onmouseup);
 		Microsoft.SmallBasic.Library.GraphicsWindow.MouseMove += new Microsoft.SmallBasic.Library.SmallBasicCallback(onmousemove);
 		while (true)
 		{
-			if (!Microsoft.SmallBasic.Library.Primitive.ConvertToBoolean(((Microsoft.SmallBasic.Library.Primitive)"True")))
+			if (!Microsoft.SmallBasic.Library.Primitive.ConvertToBoolean("True"))
 			{
 				break;
 			}
-			Microsoft.SmallBasic.Library.Program.Delay(((Microsoft.SmallBasic.Library.Primitive)"100"));
+			Microsoft.SmallBasic.Library.Program.Delay("100");
 			// Mouse events only set flags; the tile moves are done here on the main loop, polled
 			// every 100 ms.
 			if (Microsoft.SmallBasic.Library.Primitive.ConvertToBoolean(mouse_up))
 			{
 				moverects();
-				Microsoft.SmallBasic.Library.Program.Delay(((Microsoft.SmallBasic.Library.Primitive)"50"));
+				Microsoft.SmallBasic.Library.Program.Delay("50");
 				// The flag is cleared only after moverects and a 50 ms pause, so a release during
 				// that time is lost.
-				mouse_up = ((Microsoft.SmallBasic.Library.Primitive)"False");
+				mouse_up = "False";
 			}
 		}
 		Microsoft.SmallBasic.Library.TextWindow.PauseIfVisible();
@@ -174,7 +174,7 @@ internal sealed class _SmallBasicProgram
 		if (Microsoft.SmallBasic.Library.Primitive.ConvertToBoolean(banner_clicked))
 		{
 			// The page contents are fetched and discarded; nothing is shown to the user.
-			Microsoft.SmallBasic.Library.Network.GetWebPageContents(((Microsoft.SmallBasic.Library.Primitive)"https://learning-site.example/home.html"));
+			Microsoft.SmallBasic.Library.Network.GetWebPageContents("https://learning-site.example/home.html");
 		}
 		else
 		{
@@ -217,28 +217,28 @@ internal sealed class _SmallBasicProgram
 	}
 	internal static void isframeclicked()
 	{
-		frame_clicked = ((Microsoft.SmallBasic.Library.Primitive)"False");
+		frame_clicked = "False";
 		// The top edge is header_top (45), not body_top, so the header strip counts as inside and
 		// can be clicked to lower a whole column. Example edges: x 35 to 555, y 45 to 560.
 		if (Microsoft.SmallBasic.Library.Primitive.ConvertToBoolean(Microsoft.SmallBasic.Library.Primitive.op_Or(Microsoft.SmallBasic.Library.Primitive.op_Or(Microsoft.SmallBasic.Library.Primitive.op_Or((mx < body_left), (mx > body_right)), (my < header_top)), (my > body_bottom))))
 		{
-			frame_clicked = ((Microsoft.SmallBasic.Library.Primitive)"True");
+			frame_clicked = "True";
 		}
 	}
 	internal static void isheaderclicked()
 	{
-		header_clicked = ((Microsoft.SmallBasic.Library.Primitive)"False");
+		header_clicked = "False";
 		if (Microsoft.SmallBasic.Library.Primitive.ConvertToBoolean((my < header_bottom)))
 		{
-			header_clicked = ((Microsoft.SmallBasic.Library.Primitive)"True");
+			header_clicked = "True";
 		}
 	}
 	internal static void isbannerclicked()
 	{
-		banner_clicked = ((Microsoft.SmallBasic.Library.Primitive)"False");
+		banner_clicked = "False";
 		if (Microsoft.SmallBasic.Library.Primitive.ConvertToBoolean(Microsoft.SmallBasic.Library.Primitive.op_And((banner_top < my), (my < banner_bottom))))
 		{
-			banner_clicked = ((Microsoft.SmallBasic.Library.Primitive)"True");
+			banner_clicked = "True";
 		}
 	}
 	/// <summary>
@@ -329,7 +329,7 @@ internal sealed class _SmallBasicProgram
 	}
 	internal static void onmouseup()
 	{
-		mouse_up = ((Microsoft.SmallBasic.Library.Primitive)"True");
+		mouse_up = "True";
 	}
 	internal static void onbuttonclicked()
 	{
